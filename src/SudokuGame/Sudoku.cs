@@ -462,6 +462,7 @@ namespace SudokuGame
 						}
 					}
 					bool Unique = false;
+					Sudoku Solution = null;
 					for (int i = 0 ; i < 9 ; i++)
 					{
 						if (Field_Allowed[max_x][max_y][i])
@@ -469,7 +470,7 @@ namespace SudokuGame
 							// Each trial runs on a copy, so this instance keeps its state for the
 							// next candidate.
 							Sudoku TestSudoku = new Sudoku(this);
-							TestSudoku.Field[max_x][max_y] = (byte) (i+1);
+							TestSudoku.SetNumber(max_x,max_y,i+1);
 							int sfr = TestSudoku.SolveField(Depth+1);
 							if (sfr == 1)
 							{
@@ -477,14 +478,16 @@ namespace SudokuGame
 								// puzzle is not unique.
 								if (Unique) return 0;
 								Unique = true;
+								Solution = TestSudoku;
 							}
 							else if (sfr == 0) return 0;
 						}
 					}
 					if (!Unique)
 						return -1;
-					else
-						return 1;
+					// The solution found on the copy is handed back to this grid.
+					CopyField(Solution);
+					return 1;
 				}
 			}
 			return 1;
