@@ -327,6 +327,7 @@ namespace GUISudoku
 				{
 					TextBox T = TextBoxes[i*9+j] as TextBox;
 					T.Text = "";
+					T.ReadOnly = false;
 					T.ForeColor = Color.FromArgb(0,0,0);
 					T.BackColor = Color.FromArgb(250,250,250);
 				}
