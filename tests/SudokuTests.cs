@@ -14,6 +14,8 @@ namespace SudokuTests
 	{
 		public const string Puzzle = "000500804000080060240600530900250000060740000002000070000390001630400000000000083";
 		public const string Solution = "796532814153984762248617539987253146365741298412869375874395621631428957529176483";
+		/// <summary> Only 9 fits into (0,8), but column 8 holds it already. </summary>
+		public const string NoSolution = "123456780000000000000000000000000000000000009000000000000000000000000000000000000";
 
 		/// <summary> Digits i*9+j of the text go into Field[i][j]. </summary>
 		public static Sudoku FromText(string Digits)
@@ -44,9 +46,7 @@ namespace SudokuTests
 			TwoSolutions.Field[0][1] = TwoSolutions.Field[0][3] = TwoSolutions.Field[1][1] = TwoSolutions.Field[1][3] = 0;
 			Assert.Equal(0, TwoSolutions.SolveField());
 
-			// Only 9 fits into (0,8), but column 8 holds it already.
-			Sudoku NoSolution = FromText("123456780000000000000000000000000000000000009000000000000000000000000000000000000");
-			Assert.Equal(-1, NoSolution.SolveField());
+			Assert.Equal(-1, FromText(NoSolution).SolveField());
 		}
 
 		[Fact]
@@ -156,9 +156,13 @@ namespace SudokuTests
 		[Fact]
 		public void SolveFillsAPuzzleTypedIn()
 		{
-			for (int i = 0 ; i < 81 ; i++)
-				Box(i/9,i%9).Text = SudokuTest.Puzzle[i] == '0' ? "" : SudokuTest.Puzzle.Substring(i,1);
-			ClickAndCloseMessage("btnSolve");
+			// A puzzle without solution first, then the boxes are corrected and solved again.
+			foreach (string Typed in new string[] { SudokuTest.NoSolution, SudokuTest.Puzzle })
+			{
+				for (int i = 0 ; i < 81 ; i++)
+					Box(i/9,i%9).Text = Typed[i] == '0' ? "" : Typed.Substring(i,1);
+				ClickAndCloseMessage("btnSolve");
+			}
 			Assert.Equal(SudokuTest.Solution, Boxes());
 		}
 

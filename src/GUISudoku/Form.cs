@@ -30,7 +30,7 @@ namespace GUISudoku
 
 		/// <summary>
 		/// Null means no generated puzzle, so Solve reads the boxes as a hand-entered puzzle. Clear
-		/// resets it to null.
+		/// resets it to null, and so does a Solve of boxes that have no single solution.
 		/// </summary>
 		private SudokuGame.Sudoku S;
 
@@ -237,6 +237,9 @@ namespace GUISudoku
 					MessageBox.Show("Sudoku not unambiguously sovable.");
 				else
 					MessageBox.Show("Sudoku not sovable.");
+				// Without exactly one solution the puzzle is forgotten, so the next Solve reads the
+				// corrected boxes.
+				if (result != 1) S = null;
 			}
 			else
 			{
