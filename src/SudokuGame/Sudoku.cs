@@ -237,7 +237,7 @@ namespace SudokuGame
 			for (int i = 0 ; i < 3 ; i++)
 			{
 				for (int j = 0 ; j < 3 ; j++)
-					if (Field[((x)/3)*3+i][((y)/3)*3+j] == n+1)
+					if (Field[(x/3)*3+i][(y/3)*3+j] == n+1)
 					{
 						Field_Allowed[x][y][n] = false;
 						return;
@@ -505,7 +505,7 @@ namespace SudokuGame
 				Field_Allowed[x][i][n-1] = false;
 				Field_Allowed[i][y][n-1] = false;
 				// For example, x=4, y=7, i=5 reaches cell (4,8), since 3+5/3=4 and 6+5%3=8.
-				Field_Allowed[((x)/3)*3+i/3][((y)/3)*3+i%3][n-1] = false;
+				Field_Allowed[(x/3)*3+i/3][(y/3)*3+i%3][n-1] = false;
 				Field_Allowed[x][y][i] = false;
 			}
 			RowHasNumber[x][n-1] = true;
